@@ -1,0 +1,553 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using GaiaExtender_GPS.Sentences;
+
+namespace GaiaExtender_GPS
+{
+	/// <summary>
+	/// Hold one Lat,Long Position.
+	/// </summary>
+	public class Position
+	{
+		#region Members
+		private Coordinate m_Latitude = new Coordinate();
+		private Coordinate m_Longitude = new Coordinate();
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// Hold the Latitude part of the position.
+		/// </summary>
+		public Coordinate Latitude { get { return m_Latitude; } }
+
+		/// <summary>
+		/// Hold the Longitude part of the position.
+		/// </summary>
+		public Coordinate Longitude { get { return m_Longitude; } }
+
+		public override string ToString()
+		{
+			// Each direction is shortened to its first letter with Remove(1), so North, South,
+			// East and West print as N, S, E and W; renaming an enum member changes the printed
+			// letter.
+			return m_Latitude.DegreeDecimalMinutes + "° " + m_Latitude.Direction.ToString().Remove(1) +
+				" " + m_Longitude.DegreeDecimalMinutes + "° " + m_Longitude.Direction.ToString().Remove(1);
+		}
+		#endregion
+	}
+
+}
+
+namespace GaiaExtender_GPS.Sentences
+{
+	/// <summary>
+	/// Satellites in view sentence (GPGSV)
+	/// </summary>
+	public class GPGSVSentence : SentenceBase
+	{
+		private const string SENTENCE_ID = "$GPGSV";
+		private const string SENTENCE_DESCRIPTION = "Satellites in View";
+		private int m_NumberOfSentences;
+		private int m_SentenceNumber;
+		private int m_NumberOfSatellitesInView;
+		private Collection<SatelliteInfo> m_Satellites;
+		private ReadOnlyCollection<SatelliteInfo> m_roSatellites;
+		private int m_Checksum;
+		/// <summary>
+		/// Satellites in view sentence (GPGSV)
+		/// </summary>
+		public GPGSVSentence(string sentence)
+			: base(sentence)
+		{
+			// Throws for a null or empty sentence and also for any sentence that does not start
+			// with "$GPGSV".
+			if (!IsValidSentence(sentence))
+				throw new ArgumentNullException("sentence");
+
+			m_Satellites = new Collection<SatelliteInfo>();
+			m_roSatellites = new ReadOnlyCollection<SatelliteInfo>(m_Satellites);
+
+			// Turning '*' into ',' makes the checksum after the asterisk the last word, so Parse
+			// reads it by index like any other field.
+			string[] words = sentence.Replace('*', ',').Split(new char[] { ',' });
+
+			Parse(words);
+		}
+
+		/// <summary>
+		/// Return "$GPGSV"
+		/// </summary>
+		public override string SentenceId
+		{
+			get { return SENTENCE_ID; }
+		}
+
+		/// <summary>
+		/// Return "Satellites in View"
+		/// </summary>
+		public override string SentenceDescription
+		{
+			get { return SENTENCE_DESCRIPTION; }
+		}
+
+		/// <summary>
+		/// The total number of GPGSV sentences for his epoch (1 to max of 9)
+		/// </summary>
+		public int NumberOfSentences
+		{
+			get { return m_NumberOfSentences; }
+		}
+
+		/// <summary>
+		/// The sentence number for this epoch (1 to max of 3)
+		/// </summary>
+		public int SentenceNumber
+		{
+			get { return m_SentenceNumber; }
+		}
+
+		/// <summary>
+		/// The number of satellites in view (0-12)
+		/// </summary>
+		public int NumberOfSatellitesInView
+		{
+			get { return m_NumberOfSatellitesInView; }
+		}
+
+		/// <summary>
+		/// A collection of up to 4 SatelliteInfo objects for this GPGSV sentence.
+		/// </summary>
+		public ReadOnlyCollection<SatelliteInfo> Satellites
+		{
+			get { return m_roSatellites; }
+		}
+
+		/// <summary>
+		/// Check the checksum.
+		/// </summary>
+		public override bool HasValidData
+		{
+			// True only when the hex value parsed from the sentence equals the checksum computed
+			// by the base class.
+			get { return m_Checksum == CalculatedChecksum; }
+		}
+
+		private void Parse(string[] words)
+		{
+			// Word 0 is the sentence id and is skipped. A short sentence simply ends the loop
+			// early, leaving the fields it did not reach at zero.
+			for (int i = 1; i < words.Length; ++i)
+			{
+				switch (i)
+				{
+					case 1:	// Number of sentences
+						if (words[i].Trim().Length > 0)
+							m_NumberOfSentences = int.Parse(words[i]);
+						break;
+					case 2:	// Sentence Number
+						if (words[i].Trim().Length > 0)
+							m_SentenceNumber = int.Parse(words[i]);
+						break;
+					case 3:	// Number of Satellites in view
+						if (words[i].Trim().Length > 0)
+							m_NumberOfSatellitesInView = int.Parse(words[i]);
+						break;
+					// Each satellite takes four words starting at word 4, 8, 12 or 16, so one
+					// sentence holds at most four satellites.
+					case 4:	// SV PRN Number (1 to max of 32)
+					case 8:	// SV PRN Number (1 to max of 32)
+					case 12:	// SV PRN Number (1 to max of 32)
+					case 16:	// SV PRN Number (1 to max of 32)
+						// Elevation in degrees (max 90),
+						// Azimuth, degrees True (max 359),
+						// Signal to noise ratio in dB (C/No range 0-99)
+						if (words.Length >= i + 4 && 
+							words[i].Trim().Length > 0 &&
+							words[i + 1].Trim().Length > 0 &&
+							words[i + 2].Trim().Length > 0 &&
+							words[i + 3].Trim().Length > 0)
+						{
+							int nSatellitePRN = int.Parse(words[i]);
+							int nElevation = int.Parse(words[i + 1]);
+							int nAzimuth = int.Parse(words[i + 2]);
+							int nSignalToNoise = int.Parse(words[i + 3]);
+							// A satellite is added only when all four of its words are present and
+							// non-empty; a block with any blank field is dropped whole rather than
+							// partly filled.
+							m_Satellites.Add(new SatelliteInfo(nSatellitePRN, nElevation, nAzimuth, nSignalToNoise));
+						}
+						break;
+					// Word 20 follows the last satellite block only when all four blocks are
+					// present. In a sentence with fewer satellites the checksum sits at a lower
+					// index and is not read, so m_Checksum stays 0.
+					case 20:
+						if (words[i].Trim().Length > 0)
+							m_Checksum = int.Parse(words[i].Replace("\r", string.Empty), System.Globalization.NumberStyles.AllowHexSpecifier);
+						break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Determine if the sentence is a GPGSV sentence or not.
+		/// </summary>
+		public static bool IsValidSentence(string sentence)
+		{
+			if (string.IsNullOrEmpty(sentence))
+				return false;
+			if (!sentence.StartsWith(SENTENCE_ID))
+				return false;
+			return true;
+		}
+	}
+
+	/// <summary>
+	/// GPGSA - GPS DOP and Active Satellites
+	/// </summary>
+	public class GPGSASentence : SentenceBase
+	{
+		private const string SENTENCE_ID = "$GPGSA";
+		private const string SENTENCE_DESCRIPTION = "GPS DOP and Active Satellites";
+		private double m_PDOP;
+		private double m_HDOP;
+		private double m_VDOP;
+		private Collection<int> m_SatellitesPRN;
+		private ReadOnlyCollection<int> m_roSatellitesPRN;
+		private int m_Checksum;
+		/// <summary>
+		/// GPGSA - GPS DOP and Active Satellites
+		/// </summary>
+		public GPGSASentence(string sentence)
+			: base(sentence)
+		{
+			if (!IsValidSentence(sentence))
+				throw new ArgumentNullException("sentence");
+
+			m_SatellitesPRN = new Collection<int>();
+			m_roSatellitesPRN = new ReadOnlyCollection<int>(m_SatellitesPRN);
+
+			// The '*' replacement puts the checksum at word 18 after the twelve PRN slots and
+			// three DOP values.
+			string[] words = sentence.Replace('*', ',').Split(new char[] { ',' });
+
+			Parse(words);
+		}
+
+		/// <summary>
+		/// Return $GPGSA
+		/// </summary>
+		public override string SentenceId
+		{
+			get { return SENTENCE_ID; }
+		}
+
+		/// <summary>
+		/// Return "GPS DOP and Active Satellites"
+		/// </summary>
+		public override string SentenceDescription
+		{
+			get { return SENTENCE_DESCRIPTION; }
+		}
+
+		/// <summary>
+		/// PDOP (1 to 99.9)
+		/// </summary>
+		public double PDOP
+		{
+			get { return m_PDOP; }
+		}
+
+		/// <summary>
+		/// HDOP (1 to 99.9)
+		/// </summary>
+		public double HDOP
+		{
+			get { return m_HDOP; }
+		}
+
+		/// <summary>
+		/// VDOP (1 to 99.9)
+		/// </summary>
+		public double VDOP
+		{
+			get { return m_VDOP; }
+		}
+
+		/// <summary>
+		/// A read only collection of int. Each int is the Satellite PRN Number of the satellite this
+		/// sentence is talking about.
+		/// </summary>
+		public ReadOnlyCollection<int> SatellitesPRN
+		{
+			get { return m_roSatellitesPRN; }
+		}
+
+		/// <summary>
+		/// Check the checksum.
+		/// </summary>
+		public override bool HasValidData
+		{
+			get { return m_Checksum == CalculatedChecksum; }
+		}
+
+		private void Parse(string[] words)
+		{ // -1,$GPGSA,A,2,3,7,,,,,16,18,,,,3.6,2.2,2.9,*35
+			// Words 1 and 2 are never read, so the mode fields have no effect.
+			for (int i = 1; i < words.Length; ++i)
+			{
+				switch (i)
+				{
+					case 3:	// Satellite used in solution (PRN Number)
+					case 4:	// Se above
+					case 5:	// Se above
+					case 6:	// Se above
+					case 7:	// Se above
+					case 8:	// Se above
+					case 9:	// Se above
+					case 10:	// Se above
+					case 11:	// Se above
+					case 12:	// Se above
+					case 13:	// Se above
+					case 14:	// Se above
+						// Empty PRN slots are skipped, so the collection holds only the satellites
+						// actually listed, in sentence order.
+						if (words[i].Trim().Length > 0)
+							m_SatellitesPRN.Add(Int32.Parse(words[i]));
+						break;
+					case 15:	//  PDOP
+						if (words[i].Trim().Length > 0)
+							m_PDOP = double.Parse(words[i]);
+						break;
+					case 16:	//  HDOP
+						if (words[i].Trim().Length > 0)
+							m_HDOP = double.Parse(words[i]);
+						break;
+					case 17:	//  VDOP
+						if (words[i].Trim().Length > 0)
+							m_VDOP = double.Parse(words[i]);
+						break;
+					case 18:
+						if (words[i].Trim().Length > 0)
+							m_Checksum = int.Parse(words[i].Replace("\r", string.Empty), System.Globalization.NumberStyles.AllowHexSpecifier);
+						break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Determine if the sentence is a GPGSA sentence or not.
+		/// </summary>
+		public static bool IsValidSentence(string sentence)
+		{
+			if (string.IsNullOrEmpty(sentence))
+				return false;
+			if (!sentence.StartsWith(SENTENCE_ID))
+				return false;
+			return true;
+		}
+	}
+
+	/// <summary>
+	/// GPGGA – Global Positioning System Fix Data, time, position and fix related data for a GPS receiver.
+	/// </summary>
+	public class GPGGASentence : SentenceBase
+	{
+		private const string SENTENCE_ID = "$GPGGA";
+		private const string SENTENCE_DESCRIPTION = "Global Positioning System Fix Data";
+		private DateTime m_SatelliteTime;
+		private bool m_Fixed;
+		private double m_Latitude;
+		private DirectionIndicator m_LatitudDirection;
+		private double m_Longitude;
+		private DirectionIndicator m_LongitudeDirection;
+		private int m_NumberOfSatellitesUsed;
+		private double m_HDOP;
+		private double m_Altitude;
+		private int m_Checksum;
+		/// <summary>
+		/// GPGGA – Global Positioning System Fix Data, time, position and fix related data for a GPS receiver.
+		/// </summary>
+		public GPGGASentence(string message) :
+			base(message)
+		{
+			if (!IsValidSentence(message))
+				throw new ArgumentNullException("message");
+
+			// The '*' replacement puts the checksum at word 15, right after the first fourteen
+			// fields.
+			string[] words = message.Replace('*', ',').Split(new char[] { ',' });
+
+			Parse(words);
+		}
+
+		/// <summary>
+		/// Return "$GPGGA"
+		/// </summary>
+		public override string SentenceId
+		{
+			get { return SENTENCE_ID; }
+		}
+
+		/// <summary>
+		/// Return "Global Positioning System Fix Data"
+		/// </summary>
+		public override string SentenceDescription
+		{
+			get { return SENTENCE_DESCRIPTION; }
+		}
+
+		public DateTime SatelliteTime
+		{
+			get { return m_SatelliteTime; }
+		}
+
+		public bool IsFixed
+		{
+			get { return m_Fixed; }
+		}
+
+		public double Latitude
+		{
+			get { return m_Latitude; }
+		}
+
+		public DirectionIndicator LatitudeDirection
+		{
+			get { return m_LatitudDirection; }
+		}
+
+		public double Longitude
+		{
+			get { return m_Longitude; }
+		}
+
+		public DirectionIndicator LongitudeDirection
+		{
+			get { return m_LongitudeDirection; }
+		}
+
+		public int NumberOfSatellitesUsed
+		{
+			get { return m_NumberOfSatellitesUsed; }
+		}
+
+		public double HDOP
+		{
+			get { return m_HDOP; }
+		}
+
+		public double Altitude
+		{
+			get { return m_Altitude; }
+		}
+
+		/// <summary>
+		/// Check the checksum.
+		/// </summary>
+		public override bool HasValidData
+		{
+			get { return m_Checksum == CalculatedChecksum; }
+		}
+
+		private void Parse(string[] words)
+		{ // -1,$GPGGA,202530.00,5109.0262,N,11401.8407,W,5,40,0.5,1097.36,M,-17.00,M,18,TSTR*61
+			for (int i = 1; i < words.Length; ++i)
+			{
+				switch (i)
+				{
+					case 1:	// Time
+						if (words[i].Trim().Length > 0)
+						{
+							// The time is read as hhmmss[.fff]: "202530.00" gives 20:25:30.
+							// Anything after the dot, starting at character 7, is taken as a whole
+							// number of milliseconds, so ".00" gives 0 and ".5" gives 5.
+							int nHour = int.Parse(words[i].Trim().Substring(0, 2));
+							int nMinute = int.Parse(words[i].Trim().Substring(2, 2));
+							int nSeconds = int.Parse(words[i].Trim().Substring(4, 2));
+							int nMiliseconds = 0;
+							// This length test reads words[1], which is the same word as words[i]
+							// here because this branch runs only when i is 1.
+							if (words[1].Trim().Length > 7)
+								nMiliseconds = int.Parse(words[i].Trim().Substring(7));
+							// The date part comes from the local machine's current day, not from
+							// the sentence.
+							DateTime dt = DateTime.Today.ToUniversalTime();
+							m_SatelliteTime = new DateTime(dt.Year, dt.Month, dt.Day, nHour, nMinute, nSeconds, nMiliseconds);
+						}
+						break;
+					case 2:	// Latitude
+						if (words[i].Trim().Length > 0)
+							m_Latitude = double.Parse(words[i].Trim());
+						break;
+					case 3:
+						if (words[i].Trim().Length > 0)
+						{
+							// Any letter other than N or S leaves the direction at its default,
+							// North.
+							if (words[i].Trim() == "N")
+								m_LatitudDirection = DirectionIndicator.North;
+							else if (words[i].Trim() == "S")
+								m_LatitudDirection = DirectionIndicator.South;
+						}
+						break;
+					case 4:
+						if (words[i].Trim().Length > 0)
+							m_Longitude = double.Parse(words[i].Trim());
+						break;
+					case 5:
+						if (words[i].Trim().Length > 0)
+						{
+							// Any letter other than E or W leaves the direction at its default,
+							// North, not a longitude value.
+							if (words[i].Trim() == "E")
+								m_LongitudeDirection = DirectionIndicator.East;
+							else if (words[i].Trim() == "W")
+								m_LongitudeDirection = DirectionIndicator.West;
+						}
+						break;
+					case 6:	// GPS Quality
+						// Any quality value other than "0" or empty, including 5, counts as a fix.
+						if (string.IsNullOrEmpty(words[i]) || words[i].Trim() == "0")
+						{ // Fix not available.
+							m_Fixed = false;
+						}
+						else
+						{
+							m_Fixed = true;
+						}
+						break;
+					case 7: // Number of Satellite in use
+						if (words[i].Trim().Length > 0)
+							m_NumberOfSatellitesUsed = int.Parse(words[i]);
+						break;
+					case 8:	// HDOP
+						if (words[i].Trim().Length > 0)
+							m_HDOP = double.Parse(words[i]);
+						break;
+					case 9:	// Altitude (Above sea level)
+						// Only the altitude number is read; the unit word after it is ignored.
+						if (words[i].Trim().Length > 0)
+							m_Altitude = double.Parse(words[i]);
+						break;
+					case 15:
+						if (words[i].Trim().Length > 0)
+							m_Checksum = int.Parse(words[i].Replace("\r", string.Empty), System.Globalization.NumberStyles.AllowHexSpecifier);
+						break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Determine if the sentence is a GPGGA sentence or not.
+		/// </summary>
+		public static bool IsValidSentence(string sentence)
+		{
+			if (string.IsNullOrEmpty(sentence))
+				return false;
+			if (!sentence.StartsWith(SENTENCE_ID))
+				return false;
+			return true;
+		}
+	}
+}
