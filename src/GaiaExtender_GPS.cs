@@ -37,10 +37,355 @@ namespace GaiaExtender_GPS
 		#endregion
 	}
 
+	/// <summary>
+	/// Hold one Latitude or Longitude.
+	/// </summary>
+	public class Coordinate
+	{
+		#region Members
+		private double m_DegreeDecimalMinutes;
+		private DirectionIndicator m_Direction;
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// The value as the sentence gives it: ddmm.mmmm (dddmm.mmmm for a longitude).
+		/// </summary>
+		public double DegreeDecimalMinutes
+		{
+			get { return m_DegreeDecimalMinutes; }
+			set { m_DegreeDecimalMinutes = value; }
+		}
+
+		/// <summary>
+		/// North or South for a latitude, East or West for a longitude.
+		/// </summary>
+		public DirectionIndicator Direction
+		{
+			get { return m_Direction; }
+			set { m_Direction = value; }
+		}
+		#endregion
+	}
+
+	/// <summary>
+	/// Hold the speed over ground.
+	/// </summary>
+	public class Speed
+	{
+		#region Members
+		private double m_Knots;
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// Speed over ground in knots.
+		/// </summary>
+		public double Knots
+		{
+			get { return m_Knots; }
+			set { m_Knots = value; }
+		}
+		#endregion
+	}
+
+	/// <summary>
+	/// One satellite in view, kept up to date from the GPGSV sentences.
+	/// </summary>
+	public class Satellite
+	{
+		#region Members
+		private int m_PRN;
+		private int m_Elevation;
+		private int m_Azimuth;
+		private int m_SignalToNoise;
+		#endregion
+
+		/// <summary>
+		/// One satellite in view, kept up to date from the GPGSV sentences.
+		/// </summary>
+		public Satellite(SatelliteInfo satelliteInfo)
+		{
+			m_PRN = satelliteInfo.PRN;
+			Update(satelliteInfo);
+		}
+
+		#region Properties
+		/// <summary>
+		/// SV PRN Number (1 to max of 32)
+		/// </summary>
+		public int PRN { get { return m_PRN; } }
+
+		/// <summary>
+		/// Elevation in degrees (max 90)
+		/// </summary>
+		public int Elevation { get { return m_Elevation; } }
+
+		/// <summary>
+		/// Azimuth, degrees True (max 359)
+		/// </summary>
+		public int Azimuth { get { return m_Azimuth; } }
+
+		/// <summary>
+		/// Signal to noise ratio in dB (C/No range 0-99)
+		/// </summary>
+		public int SignalToNoise { get { return m_SignalToNoise; } }
+		#endregion
+
+		/// <summary>
+		/// Take the new values of the satellite. Return true if any of them changed.
+		/// </summary>
+		public bool Update(SatelliteInfo satelliteInfo)
+		{
+			bool changed = m_Elevation != satelliteInfo.Elevation ||
+				m_Azimuth != satelliteInfo.Azimuth ||
+				m_SignalToNoise != satelliteInfo.SignalToNoise;
+
+			m_Elevation = satelliteInfo.Elevation;
+			m_Azimuth = satelliteInfo.Azimuth;
+			m_SignalToNoise = satelliteInfo.SignalToNoise;
+			return changed;
+		}
+	}
+
 }
 
 namespace GaiaExtender_GPS.Sentences
 {
+	/// <summary>
+	/// Base of the NMEA sentence classes.
+	/// </summary>
+	public abstract class SentenceBase
+	{
+		private int m_CalculatedChecksum;
+		/// <summary>
+		/// Base of the NMEA sentence classes. Takes any string: the derived class checks it.
+		/// </summary>
+		protected SentenceBase(string sentence)
+		{
+			// The NMEA checksum: the XOR of every character between '$' and '*'.
+			if (sentence == null)
+				return;
+			for (int i = sentence.StartsWith("$") ? 1 : 0; i < sentence.Length && sentence[i] != '*'; ++i)
+				m_CalculatedChecksum ^= sentence[i];
+		}
+
+		/// <summary>
+		/// The sentence's identifier, such as "$GPRMC".
+		/// </summary>
+		public abstract string SentenceId { get; }
+
+		/// <summary>
+		/// What the sentence holds.
+		/// </summary>
+		public abstract string SentenceDescription { get; }
+
+		/// <summary>
+		/// True when the checksum of the sentence is right.
+		/// </summary>
+		public abstract bool HasValidData { get; }
+
+		/// <summary>
+		/// The checksum calculated from the characters between '$' and '*'.
+		/// </summary>
+		public int CalculatedChecksum
+		{
+			get { return m_CalculatedChecksum; }
+		}
+	}
+
+	/// <summary>
+	/// One satellite of a GPGSV sentence.
+	/// </summary>
+	public class SatelliteInfo
+	{
+		private int m_PRN;
+		private int m_Elevation;
+		private int m_Azimuth;
+		private int m_SignalToNoise;
+		/// <summary>
+		/// One satellite of a GPGSV sentence.
+		/// </summary>
+		public SatelliteInfo(int prn, int elevation, int azimuth, int signalToNoise)
+		{
+			m_PRN = prn;
+			m_Elevation = elevation;
+			m_Azimuth = azimuth;
+			m_SignalToNoise = signalToNoise;
+		}
+
+		/// <summary>
+		/// SV PRN Number (1 to max of 32)
+		/// </summary>
+		public int PRN { get { return m_PRN; } }
+
+		/// <summary>
+		/// Elevation in degrees (max 90)
+		/// </summary>
+		public int Elevation { get { return m_Elevation; } }
+
+		/// <summary>
+		/// Azimuth, degrees True (max 359)
+		/// </summary>
+		public int Azimuth { get { return m_Azimuth; } }
+
+		/// <summary>
+		/// Signal to noise ratio in dB (C/No range 0-99)
+		/// </summary>
+		public int SignalToNoise { get { return m_SignalToNoise; } }
+	}
+
+	/// <summary>
+	/// GPRMC - Recommended Minimum Specific GPS/Transit Data
+	/// </summary>
+	public class GPRMCSentence : SentenceBase
+	{
+		private const string SENTENCE_ID = "$GPRMC";
+		private const string SENTENCE_DESCRIPTION = "Recommended Minimum Specific GPS/Transit Data";
+		private bool m_Fixed;
+		private double m_Latitude;
+		private DirectionIndicator m_LatitudeDirection;
+		private double m_Longitude;
+		private DirectionIndicator m_LongitudeDirection;
+		private double m_Speed;
+		private double m_Course;
+		private int m_Checksum;
+		/// <summary>
+		/// GPRMC - Recommended Minimum Specific GPS/Transit Data
+		/// </summary>
+		public GPRMCSentence(string sentence)
+			: base(sentence)
+		{
+			if (!IsValidSentence(sentence))
+				throw new ArgumentNullException("sentence");
+
+			// The checksum is the word after '*': NMEA 2.3 puts a mode indicator before it.
+			string[] parts = sentence.Split(new char[] { '*' });
+			if (parts.Length > 1 && parts[1].Trim().Length > 0)
+				m_Checksum = int.Parse(parts[1].Trim(), System.Globalization.NumberStyles.AllowHexSpecifier);
+
+			Parse(parts[0].Split(new char[] { ',' }));
+		}
+
+		/// <summary>
+		/// Return "$GPRMC"
+		/// </summary>
+		public override string SentenceId
+		{
+			get { return SENTENCE_ID; }
+		}
+
+		/// <summary>
+		/// Return "Recommended Minimum Specific GPS/Transit Data"
+		/// </summary>
+		public override string SentenceDescription
+		{
+			get { return SENTENCE_DESCRIPTION; }
+		}
+
+		public bool IsFixed
+		{
+			get { return m_Fixed; }
+		}
+
+		public double Latitude
+		{
+			get { return m_Latitude; }
+		}
+
+		public DirectionIndicator LatitudeDirection
+		{
+			get { return m_LatitudeDirection; }
+		}
+
+		public double Longitude
+		{
+			get { return m_Longitude; }
+		}
+
+		public DirectionIndicator LongitudeDirection
+		{
+			get { return m_LongitudeDirection; }
+		}
+
+		/// <summary>
+		/// Speed over ground in knots.
+		/// </summary>
+		public double Speed
+		{
+			get { return m_Speed; }
+		}
+
+		/// <summary>
+		/// Course over ground in degrees true.
+		/// </summary>
+		public double Course
+		{
+			get { return m_Course; }
+		}
+
+		/// <summary>
+		/// Check the checksum.
+		/// </summary>
+		public override bool HasValidData
+		{
+			get { return m_Checksum == CalculatedChecksum; }
+		}
+
+		private void Parse(string[] words)
+		{ // $GPRMC,123519,A,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W*6A
+			for (int i = 1; i < words.Length; ++i)
+			{
+				switch (i)
+				{
+					case 2:	// Status: A = valid position, V = receiver warning
+						m_Fixed = words[i].Trim() == "A";
+						break;
+					case 3:	// Latitude
+						if (words[i].Trim().Length > 0)
+							m_Latitude = double.Parse(words[i].Trim());
+						break;
+					case 4:
+						if (words[i].Trim() == "N")
+							m_LatitudeDirection = DirectionIndicator.North;
+						else if (words[i].Trim() == "S")
+							m_LatitudeDirection = DirectionIndicator.South;
+						break;
+					case 5:	// Longitude
+						if (words[i].Trim().Length > 0)
+							m_Longitude = double.Parse(words[i].Trim());
+						break;
+					case 6:
+						if (words[i].Trim() == "E")
+							m_LongitudeDirection = DirectionIndicator.East;
+						else if (words[i].Trim() == "W")
+							m_LongitudeDirection = DirectionIndicator.West;
+						break;
+					case 7:	// Speed over ground, knots
+						if (words[i].Trim().Length > 0)
+							m_Speed = double.Parse(words[i]);
+						break;
+					case 8:	// Course over ground, degrees true
+						if (words[i].Trim().Length > 0)
+							m_Course = double.Parse(words[i]);
+						break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Determine if the sentence is a GPRMC sentence or not.
+		/// </summary>
+		public static bool IsValidSentence(string sentence)
+		{
+			if (string.IsNullOrEmpty(sentence))
+				return false;
+			if (!sentence.StartsWith(SENTENCE_ID))
+				return false;
+			return true;
+		}
+	}
+
 	/// <summary>
 	/// Satellites in view sentence (GPGSV)
 	/// </summary>

@@ -1,0 +1,94 @@
+using System;
+using GaiaExtender_GPS.Sentences;
+using Xunit;
+
+namespace GaiaExtender_GPS.Tests
+{
+	/// <summary>
+	/// J7: each sentence class parses a real receiver line and checks its checksum.
+	/// </summary>
+	public class SentenceTests
+	{
+		const string GPRMC = "$GPRMC,123519,A,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W*6A\r";
+		const string GPGGA = "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47\r";
+		const string GPGSA = "$GPGSA,A,3,04,05,,09,12,,,24,,,,,2.5,1.3,2.1*39\r";
+		const string GPGSV = "$GPGSV,2,1,08,01,40,083,46,02,17,308,41,12,07,344,39,14,22,228,45*75\r";
+
+		[Fact]
+		public void GPRMC_InBothForms()
+		{
+			Assert.True(GPRMCSentence.IsValidSentence(GPRMC));
+			Assert.False(GPRMCSentence.IsValidSentence(GPGGA));
+			GPRMCSentence rmc = new GPRMCSentence(GPRMC);
+			Assert.True(rmc.HasValidData);
+			Assert.True(rmc.IsFixed);
+			Assert.Equal(4807.038, rmc.Latitude);
+			Assert.Equal(DirectionIndicator.North, rmc.LatitudeDirection);
+			Assert.Equal(1131.0, rmc.Longitude);
+			Assert.Equal(DirectionIndicator.East, rmc.LongitudeDirection);
+			Assert.Equal(22.4, rmc.Speed);
+			Assert.Equal(84.4, rmc.Course);
+
+			// NMEA 2.3: a mode indicator before the '*'; status V is no fix.
+			GPRMCSentence rmc23 = new GPRMCSentence("$GPRMC,123519,V,4807.038,S,01131.000,W,022.4,084.4,230394,003.1,W,N*10");
+			Assert.True(rmc23.HasValidData);
+			Assert.False(rmc23.IsFixed);
+			Assert.Equal(DirectionIndicator.South, rmc23.LatitudeDirection);
+			Assert.Equal(DirectionIndicator.West, rmc23.LongitudeDirection);
+
+			Assert.False(new GPRMCSentence(GPRMC.Replace("022.4", "023.4")).HasValidData);
+		}
+
+		[Fact]
+		public void GPGGA_Parses()
+		{
+			GPGGASentence gga = new GPGGASentence(GPGGA);
+			Assert.True(gga.HasValidData);
+			Assert.True(gga.IsFixed);
+			Assert.Equal(4807.038, gga.Latitude);
+			Assert.Equal(1131.0, gga.Longitude);
+			Assert.Equal(DirectionIndicator.East, gga.LongitudeDirection);
+			Assert.Equal(8, gga.NumberOfSatellitesUsed);
+			Assert.Equal(0.9, gga.HDOP);
+			Assert.Equal(545.4, gga.Altitude);
+			Assert.Equal(12, gga.SatelliteTime.Hour);
+			Assert.Equal(35, gga.SatelliteTime.Minute);
+			Assert.Equal(19, gga.SatelliteTime.Second);
+
+			Assert.False(new GPGGASentence(GPGGA.Replace(",1,08,", ",1,09,")).HasValidData);
+		}
+
+		[Fact]
+		public void GPGSA_Parses()
+		{
+			GPGSASentence gsa = new GPGSASentence(GPGSA);
+			Assert.True(gsa.HasValidData);
+			Assert.Equal(new int[] { 4, 5, 9, 12, 24 }, gsa.SatellitesPRN);
+			Assert.Equal(2.5, gsa.PDOP);
+			Assert.Equal(1.3, gsa.HDOP);
+			Assert.Equal(2.1, gsa.VDOP);
+
+			Assert.False(new GPGSASentence(GPGSA.Replace("2.5", "2.6")).HasValidData);
+		}
+
+		[Fact]
+		public void GPGSV_Parses()
+		{
+			GPGSVSentence gsv = new GPGSVSentence(GPGSV);
+			Assert.True(gsv.HasValidData);
+			Assert.Equal(2, gsv.NumberOfSentences);
+			Assert.Equal(1, gsv.SentenceNumber);
+			Assert.Equal(8, gsv.NumberOfSatellitesInView);
+			Assert.Equal(4, gsv.Satellites.Count);
+			Assert.Equal(14, gsv.Satellites[3].PRN);
+			Assert.Equal(22, gsv.Satellites[3].Elevation);
+			Assert.Equal(228, gsv.Satellites[3].Azimuth);
+			Assert.Equal(45, gsv.Satellites[3].SignalToNoise);
+
+			Assert.False(new GPGSVSentence(GPGSV.Replace(",45*", ",44*")).HasValidData);
+			Assert.Throws<ArgumentNullException>(() => new GPGSVSentence(null));
+			Assert.Throws<ArgumentNullException>(() => new GPGSVSentence(""));
+			Assert.Throws<ArgumentNullException>(() => new GPGSVSentence(GPGSA));
+		}
+	}
+}
