@@ -523,15 +523,12 @@ namespace GaiaExtender_GPS.Sentences
 							m_Satellites.Add(new SatelliteInfo(nSatellitePRN, nElevation, nAzimuth, nSignalToNoise));
 						}
 						break;
-					// Word 20 follows the last satellite block only when all four blocks are
-					// present. In a sentence with fewer satellites the checksum sits at a lower
-					// index and is not read, so m_Checksum stays 0.
-					case 20:
-						if (words[i].Trim().Length > 0)
-							m_Checksum = int.Parse(words[i].Replace("\r", string.Empty), System.Globalization.NumberStyles.AllowHexSpecifier);
-						break;
 				}
 			}
+
+			// The checksum is the last word, after the satellite blocks that the sentence holds.
+			if (words[words.Length - 1].Trim().Length > 0)
+				m_Checksum = int.Parse(words[words.Length - 1].Replace("\r", string.Empty), System.Globalization.NumberStyles.AllowHexSpecifier);
 		}
 
 		/// <summary>
@@ -805,8 +802,8 @@ namespace GaiaExtender_GPS.Sentences
 						if (words[i].Trim().Length > 0)
 						{
 							// The time is read as hhmmss[.fff]: "202530.00" gives 20:25:30.
-							// Anything after the dot, starting at character 7, is taken as a whole
-							// number of milliseconds, so ".00" gives 0 and ".5" gives 5.
+							// The digits after the dot, starting at character 7, are a fraction of
+							// a second, so ".5" and ".50" give 500 ms.
 							int nHour = int.Parse(words[i].Trim().Substring(0, 2));
 							int nMinute = int.Parse(words[i].Trim().Substring(2, 2));
 							int nSeconds = int.Parse(words[i].Trim().Substring(4, 2));
@@ -814,10 +811,10 @@ namespace GaiaExtender_GPS.Sentences
 							// This length test reads words[1], which is the same word as words[i]
 							// here because this branch runs only when i is 1.
 							if (words[1].Trim().Length > 7)
-								nMiliseconds = int.Parse(words[i].Trim().Substring(7));
-							// The date part comes from the local machine's current day, not from
-							// the sentence.
-							DateTime dt = DateTime.Today.ToUniversalTime();
+								nMiliseconds = int.Parse(words[i].Trim().Substring(7).PadRight(3, '0').Substring(0, 3));
+							// The sentence's time is UTC; the date part is today's UTC date, not
+							// from the sentence.
+							DateTime dt = DateTime.UtcNow;
 							m_SatelliteTime = new DateTime(dt.Year, dt.Month, dt.Day, nHour, nMinute, nSeconds, nMiliseconds);
 						}
 						break;

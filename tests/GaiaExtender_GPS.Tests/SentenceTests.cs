@@ -90,5 +90,36 @@ namespace GaiaExtender_GPS.Tests
 			Assert.Throws<ArgumentNullException>(() => new GPGSVSentence(""));
 			Assert.Throws<ArgumentNullException>(() => new GPGSVSentence(GPGSA));
 		}
+
+		[Fact]
+		public void GPGSV_LastPartWithFewerSatellites_HasValidChecksum()
+		{
+			GPGSVSentence gsv = new GPGSVSentence("$GPGSV,2,2,08,17,40,083,46,19,17,308,41*7A\r");
+			Assert.True(gsv.HasValidData);
+			Assert.Equal(2, gsv.Satellites.Count);
+		}
+
+		[Fact]
+		public void GPGGA_TimeFractionAndUTCDate()
+		{
+			Assert.Equal(500, new GPGGASentence("$GPGGA,092750.5,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*58").SatelliteTime.Millisecond);
+
+			// In a zone ahead of UTC (UTC+1 here), local midnight turned into UTC falls on the day
+			// before for all but the last hour of the UTC day.
+			string tz = Environment.GetEnvironmentVariable("TZ");
+			try
+			{
+				Environment.SetEnvironmentVariable("TZ", "Etc/GMT-1");
+				TimeZoneInfo.ClearCachedData();
+				GPGGASentence gga = new GPGGASentence("$GPGGA,092750.50,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*68");
+				Assert.Equal(500, gga.SatelliteTime.Millisecond);
+				Assert.Equal(DateTime.UtcNow.Date, gga.SatelliteTime.Date);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", tz);
+				TimeZoneInfo.ClearCachedData();
+			}
+		}
 	}
 }
