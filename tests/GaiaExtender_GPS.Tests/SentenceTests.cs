@@ -5,14 +5,15 @@ using Xunit;
 namespace GaiaExtender_GPS.Tests
 {
 	/// <summary>
-	/// J7: each sentence class parses a real receiver line and checks its checksum.
+	/// J7: each sentence class parses a real receiver line and checks its checksum. The lines
+	/// serve the device tests too.
 	/// </summary>
 	public class SentenceTests
 	{
-		const string GPRMC = "$GPRMC,123519,A,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W*6A\r";
-		const string GPGGA = "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47\r";
-		const string GPGSA = "$GPGSA,A,3,04,05,,09,12,,,24,,,,,2.5,1.3,2.1*39\r";
-		const string GPGSV = "$GPGSV,2,1,08,01,40,083,46,02,17,308,41,12,07,344,39,14,22,228,45*75\r";
+		internal const string GPRMC = "$GPRMC,123519,A,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W*6A";
+		internal const string GPGGA = "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47";
+		internal const string GPGSA = "$GPGSA,A,3,04,05,,09,12,,,24,,,,,2.5,1.3,2.1*39";
+		internal const string GPGSV = "$GPGSV,2,1,08,01,40,083,46,02,17,308,41,12,07,344,39,14,22,228,45*75";
 
 		[Fact]
 		public void GPRMC_InBothForms()
