@@ -343,7 +343,7 @@ namespace GaiaExtender_GPS.Sentences
 						break;
 					case 3:	// Latitude
 						if (words[i].Trim().Length > 0)
-							m_Latitude = double.Parse(words[i].Trim());
+							m_Latitude = double.Parse(words[i].Trim(), System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 4:
 						if (words[i].Trim() == "N")
@@ -353,7 +353,7 @@ namespace GaiaExtender_GPS.Sentences
 						break;
 					case 5:	// Longitude
 						if (words[i].Trim().Length > 0)
-							m_Longitude = double.Parse(words[i].Trim());
+							m_Longitude = double.Parse(words[i].Trim(), System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 6:
 						if (words[i].Trim() == "E")
@@ -363,11 +363,11 @@ namespace GaiaExtender_GPS.Sentences
 						break;
 					case 7:	// Speed over ground, knots
 						if (words[i].Trim().Length > 0)
-							m_Speed = double.Parse(words[i]);
+							m_Speed = double.Parse(words[i], System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 8:	// Course over ground, degrees true
 						if (words[i].Trim().Length > 0)
-							m_Course = double.Parse(words[i]);
+							m_Course = double.Parse(words[i], System.Globalization.CultureInfo.InvariantCulture);
 						break;
 				}
 			}
@@ -659,15 +659,15 @@ namespace GaiaExtender_GPS.Sentences
 						break;
 					case 15:	//  PDOP
 						if (words[i].Trim().Length > 0)
-							m_PDOP = double.Parse(words[i]);
+							m_PDOP = double.Parse(words[i], System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 16:	//  HDOP
 						if (words[i].Trim().Length > 0)
-							m_HDOP = double.Parse(words[i]);
+							m_HDOP = double.Parse(words[i], System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 17:	//  VDOP
 						if (words[i].Trim().Length > 0)
-							m_VDOP = double.Parse(words[i]);
+							m_VDOP = double.Parse(words[i], System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 18:
 						if (words[i].Trim().Length > 0)
@@ -820,7 +820,7 @@ namespace GaiaExtender_GPS.Sentences
 						break;
 					case 2:	// Latitude
 						if (words[i].Trim().Length > 0)
-							m_Latitude = double.Parse(words[i].Trim());
+							m_Latitude = double.Parse(words[i].Trim(), System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 3:
 						if (words[i].Trim().Length > 0)
@@ -835,7 +835,7 @@ namespace GaiaExtender_GPS.Sentences
 						break;
 					case 4:
 						if (words[i].Trim().Length > 0)
-							m_Longitude = double.Parse(words[i].Trim());
+							m_Longitude = double.Parse(words[i].Trim(), System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 5:
 						if (words[i].Trim().Length > 0)
@@ -865,12 +865,12 @@ namespace GaiaExtender_GPS.Sentences
 						break;
 					case 8:	// HDOP
 						if (words[i].Trim().Length > 0)
-							m_HDOP = double.Parse(words[i]);
+							m_HDOP = double.Parse(words[i], System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 9:	// Altitude (Above sea level)
 						// Only the altitude number is read; the unit word after it is ignored.
 						if (words[i].Trim().Length > 0)
-							m_Altitude = double.Parse(words[i]);
+							m_Altitude = double.Parse(words[i], System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 15:
 						if (words[i].Trim().Length > 0)

@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using GaiaExtender_GPS.Sentences;
 using Xunit;
 
@@ -90,6 +92,23 @@ namespace GaiaExtender_GPS.Tests
 			Assert.Throws<ArgumentNullException>(() => new GPGSVSentence(null));
 			Assert.Throws<ArgumentNullException>(() => new GPGSVSentence(""));
 			Assert.Throws<ArgumentNullException>(() => new GPGSVSentence(GPGSA));
+		}
+
+		[Fact]
+		public void Sentences_ReadDotDecimals_UnderACommaCulture()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			try
+			{
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				Assert.Equal(84.4, new GPRMCSentence(GPRMC).Course);
+				Assert.Equal(4807.038, new GPGGASentence(GPGGA).Latitude);
+				Assert.Equal(2.5, new GPGSASentence(GPGSA).PDOP);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
