@@ -510,16 +510,15 @@ namespace GaiaExtender_GPS.Sentences
 						if (words.Length >= i + 4 && 
 							words[i].Trim().Length > 0 &&
 							words[i + 1].Trim().Length > 0 &&
-							words[i + 2].Trim().Length > 0 &&
-							words[i + 3].Trim().Length > 0)
+							words[i + 2].Trim().Length > 0)
 						{
 							int nSatellitePRN = int.Parse(words[i]);
 							int nElevation = int.Parse(words[i + 1]);
 							int nAzimuth = int.Parse(words[i + 2]);
-							int nSignalToNoise = int.Parse(words[i + 3]);
-							// A satellite is added only when all four of its words are present and
-							// non-empty; a block with any blank field is dropped whole rather than
-							// partly filled.
+							int nSignalToNoise = words[i + 3].Trim().Length > 0 ? int.Parse(words[i + 3]) : 0;
+							// A satellite is added when its PRN, elevation and azimuth are present; a
+							// satellite in view that is not tracked has an empty signal to noise
+							// ratio, read as 0.
 							m_Satellites.Add(new SatelliteInfo(nSatellitePRN, nElevation, nAzimuth, nSignalToNoise));
 						}
 						break;
