@@ -394,8 +394,9 @@ namespace GaiaExtender_GPS
             // SerialPort_DataReceived, and any partial line already read is lost.
             m_Port.ReadTimeout = READ_TIMEOUT;
 
-            // Connect adds this handler each time it succeeds, and Disconnect removes it. This
-            // keeps exactly one handler on a reused port.
+            // Connect adds this handler, first removing the one that a failed Open left, and
+            // Disconnect removes it. This keeps exactly one handler on a reused port.
+            m_Port.DataReceived -= new SerialDataReceivedEventHandler(SerialPort_DataReceived);
             m_Port.DataReceived += new SerialDataReceivedEventHandler(SerialPort_DataReceived);
 
             m_Port.Open();
