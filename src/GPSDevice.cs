@@ -870,16 +870,16 @@ namespace GaiaExtender_GPS
 
         void ProcessGPGSASentence(string sentence)
         {
-            GPGSASentence gpgasentence = new GPGSASentence(sentence);
+            GPGSASentence gpgsasentence = new GPGSASentence(sentence);
 
             // If the sentence doesn't have valid data, return:
-            if (!gpgasentence.HasValidData)
+            if (!gpgsasentence.HasValidData)
             {
-                OnInvalidSentence(new SentenceParsedEventArgs(gpgasentence));
+                OnInvalidSentence(new SentenceParsedEventArgs(gpgsasentence));
                 return;
             }
 
-            OnValidSentence(new SentenceParsedEventArgs(gpgasentence));
+            OnValidSentence(new SentenceParsedEventArgs(gpgsasentence));
 
             bool pdopChanged = false;
             bool hdopChanged = false;
@@ -887,22 +887,22 @@ namespace GaiaExtender_GPS
 
             // Exact comparison, so only a value that actually differs raises the matching event.
             // All three values are stored before any event is raised.
-            if (this.m_PDOP != gpgasentence.PDOP)
+            if (this.m_PDOP != gpgsasentence.PDOP)
             {
                 pdopChanged = true;
-                this.m_PDOP = gpgasentence.PDOP;
+                this.m_PDOP = gpgsasentence.PDOP;
             }
 
-            if (this.m_HDOP != gpgasentence.HDOP)
+            if (this.m_HDOP != gpgsasentence.HDOP)
             {
                 hdopChanged = true;
-                this.m_HDOP = gpgasentence.HDOP;
+                this.m_HDOP = gpgsasentence.HDOP;
             }
 
-            if (this.m_VDOP != gpgasentence.VDOP)
+            if (this.m_VDOP != gpgsasentence.VDOP)
             {
                 vdopChanged = true;
-                this.m_VDOP = gpgasentence.VDOP;
+                this.m_VDOP = gpgsasentence.VDOP;
             }
 
             if (pdopChanged)
