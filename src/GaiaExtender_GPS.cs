@@ -699,7 +699,7 @@ namespace GaiaExtender_GPS.Sentences
 		private DateTime m_SatelliteTime;
 		private bool m_Fixed;
 		private double m_Latitude;
-		private DirectionIndicator m_LatitudDirection;
+		private DirectionIndicator m_LatitudeDirection;
 		private double m_Longitude;
 		private DirectionIndicator m_LongitudeDirection;
 		private int m_NumberOfSatellitesUsed;
@@ -755,7 +755,7 @@ namespace GaiaExtender_GPS.Sentences
 
 		public DirectionIndicator LatitudeDirection
 		{
-			get { return m_LatitudDirection; }
+			get { return m_LatitudeDirection; }
 		}
 
 		public double Longitude
@@ -827,9 +827,9 @@ namespace GaiaExtender_GPS.Sentences
 							// Any letter other than N or S leaves the direction at its default,
 							// North.
 							if (words[i].Trim() == "N")
-								m_LatitudDirection = DirectionIndicator.North;
+								m_LatitudeDirection = DirectionIndicator.North;
 							else if (words[i].Trim() == "S")
-								m_LatitudDirection = DirectionIndicator.South;
+								m_LatitudeDirection = DirectionIndicator.South;
 						}
 						break;
 					case 4:
