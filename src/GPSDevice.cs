@@ -620,7 +620,7 @@ namespace GaiaExtender_GPS
         {
             // The loop checks the queue again at once, with no wait between checks. It ends only
             // when the port is no longer open, which happens after Disconnect closes it.
-            while (this.IsConnected) // use boolean isconnected
+            while (this.IsConnected)
             {
                 if (m_Sentences.Count > 0)
                 {
