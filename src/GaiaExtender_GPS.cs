@@ -807,9 +807,7 @@ namespace GaiaExtender_GPS.Sentences
 							int nMinute = int.Parse(words[i].Trim().Substring(2, 2));
 							int nSeconds = int.Parse(words[i].Trim().Substring(4, 2));
 							int nMiliseconds = 0;
-							// This length test reads words[1], which is the same word as words[i]
-							// here because this branch runs only when i is 1.
-							if (words[1].Trim().Length > 7)
+							if (words[i].Trim().Length > 7)
 								nMiliseconds = int.Parse(words[i].Trim().Substring(7).PadRight(3, '0').Substring(0, 3));
 							// The sentence's time is UTC; the date part is today's UTC date, not
 							// from the sentence.
